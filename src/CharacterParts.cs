@@ -85,9 +85,9 @@ public class CharacterParts : MonoBehaviour {
                 // approaches the saved one. In FixedUpdate, Time.deltaTime is the fixed step, so
                 // at 0.02 s each step covers 10% of the gap.
                 curTransform.localPosition = Vector3.Lerp(curTransform.localPosition, savePosData[i], Time.deltaTime * 5);
-                // Euler angles are lerped per component across 0–360. Going from 350 to 10 turns
-                // through 340 degrees rather than 20.
-                curTransform.localEulerAngles = Vector3.Lerp(curTransform.localEulerAngles, saveRotData[i], Time.deltaTime * 5);
+                // The rotation eases along the short way, so going from 350 to 10 turns through 0
+                // degrees, 20 in all.
+                curTransform.localRotation = Quaternion.Lerp(curTransform.localRotation, Quaternion.Euler(saveRotData[i]), Time.deltaTime * 5);
             }
         }
     }

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CharacterController : MonoBehaviour
+{
+    public bool isAI;
+}

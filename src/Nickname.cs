@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Nickname : MonoBehaviour
+{
+    public string nickName;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The on-screen joystick.
+/// </summary>
+public class Stick : MonoBehaviour
+{
+}
