@@ -78,7 +78,9 @@ public class GameTests
         Assert.Equal("2", scene.countdown.text);
         Assert.True(scene.gameUI.activeSelf && scene.pauseButton.activeSelf && scene.ads.bannerShown && scene.fighters.All(Simulated));
         Assert.InRange(scene.gameUI.GetComponent<CanvasGroup>().alpha, 0.1f, 1f);
+        Parts("Red").head.transform.localPosition = Vector3.zero;
         scene.Wait(2f);
+        Assert.Equal(Vector3.zero, Parts("Red").head.transform.localPosition);
         Assert.Equal(string.Empty, scene.countdown.text);
     }
 
@@ -105,33 +107,33 @@ public class GameTests
     [Fact]
     public void EndOfRoundCountsReportsSlowsToAStopAndShowsTheEndPanel()
     {
-        PlayerPrefs.SetInt("Rounds", 9);
+        PlayerPrefs.SetInt("Rounds", 49);
         PlayerPrefs.SetInt("Kills", 50);
         StartRound();
         Kill("Red", "Green", "Blue");
         scene.Wait(0.2f);
         Assert.Equal("Player", scene.winText.text);
-        Assert.Equal(10, PlayerPrefs.GetInt("Rounds"));
+        Assert.Equal(50, PlayerPrefs.GetInt("Rounds"));
         Assert.InRange(Time.timeScale, 0.01f, 0.99f);
         Assert.False(scene.endPanel.activeSelf);
         scene.Wait(3f);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(scene.fighters.Any(Simulated) || scene.gameUI.activeSelf);
         Assert.Equal(1f, scene.endPanel.GetComponent<CanvasGroup>().alpha);
-        Assert.Equal(new[] { "ACHIEVEMENT_ID_ROUNDS_10 100", "ACHIEVEMENT_ID_KILLS_10 100", "ACHIEVEMENT_ID_KILLS_50 100", "LEADERBOARD_ID_KILLS 50", "ACHIEVEMENT_ID_FIRST_ROUND 100" }, Social.reports);
+        Assert.Equal(new[] { "ACHIEVEMENT_ID_ROUNDS_10 100", "ACHIEVEMENT_ID_ROUNDS_50_A 100", "ACHIEVEMENT_ID_ROUNDS_50_B 100", "ACHIEVEMENT_ID_KILLS_10 100", "ACHIEVEMENT_ID_KILLS_50 100", "LEADERBOARD_ID_KILLS 50", "ACHIEVEMENT_ID_FIRST_ROUND 100" }, Social.reports);
     }
 
     [Fact]
     public void AchievementThresholds()
     {
-        PlayerPrefs.SetInt("Rounds", 8);
+        PlayerPrefs.SetInt("Rounds", 9);
         PlayerPrefs.SetInt("Kills", 9);
         PlayRound();
-        Assert.Equal(2, Social.reports.Count);
+        Assert.Equal(new[] { "ACHIEVEMENT_ID_ROUNDS_10 100", "LEADERBOARD_ID_KILLS 9", "ACHIEVEMENT_ID_FIRST_ROUND 100" }, Social.reports);
         PlayerPrefs.SetInt("Rounds", 99);
         PlayerPrefs.SetInt("Kills", 100);
         PlayRound();
-        Assert.Equal(11, Social.reports.Count);
+        Assert.Equal(12, Social.reports.Count);
         Assert.Subset(Social.reports.ToHashSet(), new[] { "ROUNDS_50_A", "ROUNDS_50_B", "ROUNDS_100", "KILLS_100" }.Select(id => "ACHIEVEMENT_ID_" + id + " 100").ToHashSet());
     }
 
