@@ -163,7 +163,7 @@ public class Scene
     public string Status()
     {
         var texts = new[] { gameTimer, roundsText, killsText, countdown, winText }.Where(t => t.gameObject.activeSelf && t.text != string.Empty);
-        var panels = new[] { gameUI, pauseButton, pausePanel, endPanel }.Where(p => p.activeSelf);
+        var panels = new[] { gameUI, pauseButton, pausePanel, endPanel }.Concat(levels).Where(p => p.activeSelf);
         var bodies = fighters.Select(f => f.name + (f.GetComponent<CharacterParams>().isDeath ? " dead" : string.Empty)
             + (f.GetComponentsInChildren<Rigidbody2D>()[0].simulated ? " physics on" : " physics off") + " at " + f.transform.position);
         return $"{game.currentState}, time scale {Time.timeScale:0.##}"
