@@ -16,8 +16,8 @@ while ((line = Console.ReadLine()) != null)
         case "unpause": scene.game.UnPause(); break;
         case "stop": scene.game.StopGame(); break;
         case "menu": scene.game.MainMenu(); break;
-        case "kill" when words.Length > 1 && scene.Fighter(words[1]) != null:
-            scene.Fighter(words[1]).GetComponent<CharacterParams>().isDeath = true;
+        case "kill" when words.Length > 1 && scene.Fighter(words[1]) is UnityEngine.GameObject fighter:
+            fighter.GetComponent<CharacterParams>().isDeath = true;
             break;
         case "wait" when words.Length > 1 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds):
             scene.Wait(seconds);
