@@ -9,8 +9,7 @@ public class CameraRotator : MonoBehaviour
 
     void LateUpdate()
     {
-        // Uses the fixed step length rather than the frame time, so the turn rate is tied to the
-        // physics step, not the frame rate.
-        base.transform.rotation = Quaternion.Lerp(base.transform.rotation, Quaternion.Euler(rotationAngles[currentAngle]), Time.fixedDeltaTime * rotationSpeed);
+        // Scaled by the frame time, so the turn rate doesn't depend on the frame rate.
+        base.transform.rotation = Quaternion.Lerp(base.transform.rotation, Quaternion.Euler(rotationAngles[currentAngle]), Time.deltaTime * rotationSpeed);
     }
 }

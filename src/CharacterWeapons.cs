@@ -103,15 +103,17 @@ public class CharacterWeapons : MonoBehaviour {
 		// Throws if any Player-tagged object lacks CharacterParams.
 		this.players.RemoveAll ((GameObject x) => x.GetComponent<CharacterParams> ().isDeath == true);
 		if (charControll.isAI) {
+			// With no living opponent there is nothing to aim at; the search is retried next step.
+			if (this.players.Count == 0) {
+				return;
+			}
 			if (this.usedWeapon) {
-				// FindClosest returns null on an empty list, so with no living opponents this line
-				// throws.
 				this.target = FindClosest (this.players).transform;
 				// The target is first the player root, to read its parameters, then narrowed to
 				// the head for aiming.
 				this.targetParams = target.GetComponent<CharacterParams> ();
 				this.target = target.GetComponent<CharacterParts> ().head.transform;
-			} else if (UnityEngine.Random.Range (0, 10) >= 5) {
+			} else if (UnityEngine.Random.Range (0, 10) >= 5 && this.unusedWeapons.Count > 0) {
 				this.target = FindClosest (this.unusedWeapons).transform;
 				this.findWeapon = true;
 			} else {

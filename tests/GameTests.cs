@@ -186,6 +186,11 @@ public class GameTests
         Engine.Frame(0.02f);
         Assert.Same(Parts("Red").head.transform, Weapons("Player").target);
         Assert.Null(Weapons("Player").FindClosest(new List<GameObject>()));
+        Kill("Player", "Blue");
+        Weapons("Red").usedWeapon = true;
+        Weapons("Red").target = null;
+        Weapons("Red").FixedUpdate();
+        Assert.Null(Weapons("Red").target);
     }
 
     [Fact]
@@ -203,6 +208,13 @@ public class GameTests
             Assert.Same(weapons.findWeapon ? scene.weapons[1].transform : Parts("Player").head.transform, weapons.target);
         }
         Assert.InRange(forWeapon, 60, 140);
+        scene.weapons[1].used = true;
+        for (int i = 0; i < 20; i++)
+        {
+            weapons.target = null;
+            weapons.FixedUpdate();
+            Assert.Same(Parts("Player").head.transform, weapons.target);
+        }
     }
 
     [Fact]
