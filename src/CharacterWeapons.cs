@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -43,9 +42,9 @@ public class CharacterWeapons : MonoBehaviour {
 				if (this.target != null) {
 					// Unit vector from the upper arm to the target; the spine is pushed the
 					// opposite way so the body counters the arm's pull.
-					Vector3 vector = -(this.charParts.rightHandUpper.transform.position - this.target.transform.position).normalized;
-					this.charParts.rightHandUpper.AddForceAtPosition ((Vector2)vector * 250f, (Vector2)(this.charParts.rightHandUpper.transform.position - this.charParts.rightHandUpper.transform.up));
-					this.charParts.spineUpper.AddForce ((Vector2)(-vector) * 255f);
+					Vector3 direction = -(this.charParts.rightHandUpper.transform.position - this.target.transform.position).normalized;
+					this.charParts.rightHandUpper.AddForceAtPosition (direction * 250f, this.charParts.rightHandUpper.transform.position - this.charParts.rightHandUpper.transform.up);
+					this.charParts.spineUpper.AddForce (-direction * 255f);
 				}
 			} else if (this.findWeapon) {
 				// An AI heading for a weapon gives up after 3 seconds and selects a target again
@@ -60,14 +59,14 @@ public class CharacterWeapons : MonoBehaviour {
 		} else if (this.usedWeapon) {
 			if (!this.useAimJoystick) {
 				if (this.target != null) {
-					Vector3 vector2 = -(this.charParts.rightHandUpper.transform.position - this.target.transform.position).normalized;
-					this.charParts.rightHandUpper.AddForceAtPosition ((Vector2)vector2 * 250f, (Vector2)(this.charParts.rightHandUpper.transform.position - this.charParts.rightHandUpper.transform.up));
-					this.charParts.spineUpper.AddForce ((Vector2)(-vector2) * 255f);
+					Vector3 direction = -(this.charParts.rightHandUpper.transform.position - this.target.transform.position).normalized;
+					this.charParts.rightHandUpper.AddForceAtPosition (direction * 250f, this.charParts.rightHandUpper.transform.position - this.charParts.rightHandUpper.transform.up);
+					this.charParts.spineUpper.AddForce (-direction * 255f);
 				}
 			} else if (this.target != null) {
-				Vector3 vector3 = -(this.charParts.rightHandUpper.transform.position - this.target.transform.position).normalized;
-				this.charParts.rightHandUpper.AddForceAtPosition ((Vector2)vector3 * 250f, (Vector2)(this.charParts.rightHandUpper.transform.position - this.charParts.rightHandUpper.transform.up));
-				this.charParts.spineUpper.AddForce ((Vector2)(-vector3) * 255f);
+				Vector3 direction = -(this.charParts.rightHandUpper.transform.position - this.target.transform.position).normalized;
+				this.charParts.rightHandUpper.AddForceAtPosition (direction * 250f, this.charParts.rightHandUpper.transform.position - this.charParts.rightHandUpper.transform.up);
+				this.charParts.spineUpper.AddForce (-direction * 255f);
 			}
 		}
 		// A dead target is dropped here so the null check below picks a fresh one in the same
@@ -89,19 +88,18 @@ public class CharacterWeapons : MonoBehaviour {
 		this.players.AddRange (GameObject.FindGameObjectsWithTag ("Player"));
 		this.weapons.AddRange (GameObject.FindGameObjectsWithTag ("Weapon"));
 		for (int i = 0; i < this.weapons.Count; i++) {
-			Weapon component = this.weapons [i].GetComponent<Weapon> ();
-			if (!component.used) {
+			if (!this.weapons [i].GetComponent<Weapon> ().used) {
 				this.unusedWeapons.Add (this.weapons [i]);
 			}
 		}
 		// The character itself carries the Player tag and would otherwise count as its own closest
 		// opponent.
-		GameObject gameObject = this.players.Find ((GameObject x) => x == base.gameObject);
-		if (gameObject != null) {
-			this.players.Remove (gameObject);
+		GameObject self = this.players.Find (x => x == gameObject);
+		if (self != null) {
+			this.players.Remove (self);
 		}
 		// Throws if any Player-tagged object lacks CharacterParams.
-		this.players.RemoveAll ((GameObject x) => x.GetComponent<CharacterParams> ().isDeath == true);
+		this.players.RemoveAll (x => x.GetComponent<CharacterParams> ().isDeath);
 		if (charControll.isAI) {
 			// With no living opponent there is nothing to aim at; the search is retried next step.
 			if (this.players.Count == 0) {
@@ -113,7 +111,7 @@ public class CharacterWeapons : MonoBehaviour {
 				// the head for aiming.
 				this.targetParams = target.GetComponent<CharacterParams> ();
 				this.target = target.GetComponent<CharacterParts> ().head.transform;
-			} else if (UnityEngine.Random.Range (0, 10) >= 5 && this.unusedWeapons.Count > 0) {
+			} else if (Random.Range (0, 10) >= 5 && this.unusedWeapons.Count > 0) {
 				this.target = FindClosest (this.unusedWeapons).transform;
 				this.findWeapon = true;
 			} else {
@@ -138,12 +136,12 @@ public class CharacterWeapons : MonoBehaviour {
 	{
 		// Start far larger than any scene distance so the first object always wins; returns null
 		// when the list is empty.
-		float num = 1E+09f;
+		float closestDistance = 1E+09f;
 		GameObject result = null;
 		for (int i = 0; i < objs.Count; i++) {
-			float num2 = Vector3.Distance (base.transform.position, objs [i].transform.position);
-			if (num2 < num) {
-				num = num2;
+			float distance = Vector3.Distance (transform.position, objs [i].transform.position);
+			if (distance < closestDistance) {
+				closestDistance = distance;
 				result = objs [i];
 			}
 		}
