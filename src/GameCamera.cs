@@ -5,10 +5,10 @@ public class GameCamera : MonoBehaviour
 	private Camera cam;
 	private Vector3 savePos;
 	/// <summary>
-	/// savePos is the rest position shifted by shakes; savePos2 keeps the rest position it eases
+	/// savePos is the rest position shifted by shakes; restPos keeps the rest position it eases
 	/// back to.
 	/// </summary>
-	private Vector3 savePos2;
+	private Vector3 restPos;
 	public static GameCamera instance;
 	public bool moveToPos;
 	public Vector3 movePos;
@@ -18,7 +18,7 @@ public class GameCamera : MonoBehaviour
 		instance = this;
 		cam = GetComponent<Camera> ();
 		savePos = transform.position;
-		savePos2 = savePos;
+		restPos = savePos;
 	}
 
 	public void Update ()
@@ -29,7 +29,7 @@ public class GameCamera : MonoBehaviour
 			transform.position = Vector3.Lerp (transform.position, savePos, Time.deltaTime * 5f);
 			// The offset decays toward rest while the camera follows it, so a shake fades out
 			// smoothly.
-			savePos = Vector3.Lerp (savePos, savePos2, Time.deltaTime * 5f);
+			savePos = Vector3.Lerp (savePos, restPos, Time.deltaTime * 5f);
 		}
 	}
 
@@ -37,6 +37,6 @@ public class GameCamera : MonoBehaviour
 	{
 		// Each axis gets a random offset in [-0.5, 0.5) times amount; with the default 10 that is
 		// up to 5 units.
-		savePos += new Vector3 (-0.5f + UnityEngine.Random.value, -0.5f + UnityEngine.Random.value, 0f) * amount;
+		savePos += new Vector3 (-0.5f + Random.value, -0.5f + Random.value, 0f) * amount;
 	}
 }
