@@ -10,6 +10,6 @@ public class CameraRotator : MonoBehaviour
     void LateUpdate()
     {
         // Scaled by the frame time, so the turn rate doesn't depend on the frame rate.
-        base.transform.rotation = Quaternion.Lerp(base.transform.rotation, Quaternion.Euler(rotationAngles[currentAngle]), Time.deltaTime * rotationSpeed);
+        transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(rotationAngles[currentAngle]), Time.deltaTime * rotationSpeed);
     }
 }

@@ -1,15 +1,16 @@
 using UnityEngine;
 using GooglePlayGames;
+using GooglePlayGames.BasicApi;
 
 public class GPServices : MonoBehaviour
 {
 	private void Start()
 	{
 		// Default client configuration; InitializeInstance must come before Activate.
-		GooglePlayGames.BasicApi.PlayGamesClientConfiguration config = new GooglePlayGames.BasicApi.PlayGamesClientConfiguration.Builder().Build();
+		PlayGamesClientConfiguration config = new PlayGamesClientConfiguration.Builder().Build();
 
-		GooglePlayGames.PlayGamesPlatform.InitializeInstance(config);
-		GooglePlayGames.PlayGamesPlatform.DebugLogEnabled = true;
-		GooglePlayGames.PlayGamesPlatform.Activate();
+		PlayGamesPlatform.InitializeInstance(config);
+		PlayGamesPlatform.DebugLogEnabled = true;
+		PlayGamesPlatform.Activate();
 	}
 }
